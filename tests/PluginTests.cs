@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 using HarmonyLib;
-using NoFoodDegradation;
 using Xunit;
 
 namespace NoFoodDegradation.Tests
