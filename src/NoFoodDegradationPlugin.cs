@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using BepInEx;
@@ -38,7 +39,7 @@ namespace NoFoodDegradation
                     return;
 
                 Type playerType = AccessTools.TypeByName("Player");
-                System.Collections.Generic.List<MethodInfo> targets =
+                List<MethodInfo> targets =
                     AccessTools.GetDeclaredMethods(playerType)
                         .Where(m => m.Name == "GetTotalFoodValue")
                         .ToList();
